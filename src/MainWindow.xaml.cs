@@ -525,35 +525,42 @@ namespace IC_R75
             if (oldTic < quad)
             {
                 // The frequency wraps between the limits: above 60,000,000 it restarts at 30,000,
-                // and below 30,000 it restarts at 60,000,000. The check comes before the step, so
-                // a value can pass a limit by one step before it wraps.
+                // and below 30,000 it restarts at 60,000,000. The step comes before the check, so
+                // a value never passes a limit.
+                Frequency = Frequency + StepFrequency; 
                 if (Frequency > 60000000) Frequency = 30000; 
-                    Frequency = Frequency + StepFrequency; 
             }
 
             if (oldTic > quad)
             {
-                if (Frequency < 30000) Frequency = 60000000; 
                 Frequency = Frequency - StepFrequency; 
+                if (Frequency < 30000) Frequency = 60000000; 
             }
 
+            oldTic = quad;
+            SetFrequency();
+        }
+
+        /// <summary>
+        /// Shows Frequency in the display and, when connected, sends it to the receiver.
+        /// </summary>
+        private void SetFrequency()
+        {
             // The frequency is padded to 8 digits so the dot positions and the digit split below
             // always line up.
             string input = String.Format("{0:00000000}", Frequency); 
             input= input.Insert(2, ".");
             input = input.Insert(6, ".");
             this.Dispatcher.Invoke(new Action(() => textBoxFrequency.Text = input));
-            oldTic = quad;
             if (connectedState == false) return;
 
             string s1 = String.Format("{0:00000000}", Frequency);
             Regex r = new Regex("");
-            // Splitting on an empty pattern gives one string per character with an empty entry at
-            // index 0, so the digits sit at indices 1..8.
+            // Splitting on an empty pattern with a count of 8 gives an empty entry at index 0, one
+            // digit each at indices 1..6, and the last two digits together at index 7.
             string[] s2 = r.Split(s1, s1.Length, s1.IndexOf(""));
             // Each pair of decimal digits is parsed as hex to give the BCD byte. The least
-            // significant pair goes first, into byte 5. Example: "07125000" gives 00 50 12 07. The
-            // last byte uses only the final digit, so that byte is 0..9.
+            // significant pair goes first, into byte 5. Example: "07125000" gives 00 50 12 07.
             byte RG1 = byte.Parse(s2[7], NumberStyles.HexNumber);
             byte LG1 = byte.Parse((s2[5] + s2[6]), NumberStyles.HexNumber);
             byte RG2 = byte.Parse((s2[3] + s2[4]), NumberStyles.HexNumber);
@@ -1013,9 +1020,15 @@ namespace IC_R75
             keypad1.Top = this.Top + 120; 
             bool? ddd;
             ddd = keypad1.ShowDialog();
-            // Only the display text changes here; the value typed on the keypad is not written to
-            // Frequency and is not sent to the receiver.
-            if (ddd == true) txt.Text = keypad1.Result;
+            // The typed value, less its dots, becomes Frequency when it is a whole number of Hz
+            // within the limits; anything else leaves the display and Frequency as they were.
+            int typed;
+            if (ddd == true && Int32.TryParse(keypad1.Result.Replace(".", ""), NumberStyles.None, CultureInfo.InvariantCulture, out typed)
+                && typed >= 30000 && typed <= 60000000)
+            {
+                Frequency = typed;
+                SetFrequency();
+            }
         }
     }
 }
