@@ -170,6 +170,8 @@ namespace IC_R75
                         this.objComPort.Close();
                     }
                     catch (InvalidOperationException) { }
+                    catch (UnauthorizedAccessException) { }
+                    catch (System.IO.IOException) { }
                 }
             }
         }
@@ -210,18 +212,18 @@ namespace IC_R75
         
         private void SendCommand(byte[] beffer, int length)
         {
-            // Every write is dropped while disconnected, and write errors are swallowed, so a
-            // command can be lost without notice.
+            // Every write is dropped while disconnected. A failed write (an unplugged adapter or a
+            // timeout) disconnects, so the button shows Connect again.
             if (!connectedState) return;
             try
             {
                 objComPort.Write(beffer, 0, length);
             }
-            catch (UnauthorizedAccessException) { }
-            catch (InvalidOperationException) { }
+            catch (UnauthorizedAccessException) { Connected = false; }
+            catch (InvalidOperationException) { Connected = false; }
             catch (ArgumentNullException) { }
-            catch (TimeoutException) { } 
-            catch (System.IO.IOException) { } 
+            catch (TimeoutException) { Connected = false; } 
+            catch (System.IO.IOException) { Connected = false; } 
         }
 
         private void SerialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
@@ -235,8 +237,8 @@ namespace IC_R75
                 // count ends as the index of the 0xFD terminator, and the level case uses it to
                 // tell one data byte from two.
                 count = 0;
-                // Only a frame starting with 0xFE is collected; any other first byte stays alone
-                // in the buffer and the switch below reads zeros for the rest.
+                // Only a frame starting with 0xFE is collected; any other first byte is dropped
+                // without being parsed.
                 bufferRX[count] = (byte)objComPort.ReadByte(); 
                 if (bufferRX[count] == 0xFE)
                 {
@@ -250,6 +252,7 @@ namespace IC_R75
                         bufferRX[count] = (byte)objComPort.ReadByte(); 
                     } //while
                 }
+                else return;
 
             } // try
             catch (TimeoutException)
@@ -274,6 +277,12 @@ namespace IC_R75
             }
             
             if (noRead) return;
+
+            // Controls are updated with BeginInvoke, so this thread never waits for the UI thread,
+            // which may itself wait in Close for this handler. The next frame reuses bufferRX, so
+            // each update reads its own copy of this one.
+            byte[] frame = (byte[])bufferRX.Clone();
+            int frameEnd = count;
 
             // Byte 4 of a frame is the command number; bytes 0-3 are the two 0xFE preambles and
             // two address bytes, as in every frame this class sends. On a timeout or a closed port
@@ -305,7 +314,7 @@ namespace IC_R75
                         input = input.Insert(6, ".");
                         // DataReceived runs on a serial-port thread, so every control update goes
                         // through the Dispatcher.
-                        this.Dispatcher.Invoke(new Action(() => textBoxFrequency.Text = input)); 
+                        this.Dispatcher.BeginInvoke(new Action(() => textBoxFrequency.Text = input)); 
                         break;
                     }
 
@@ -314,12 +323,11 @@ namespace IC_R75
                 case 1:
                 case 4:
                     {
-                        this.Dispatcher.Invoke(new Action(() => 
+                        this.Dispatcher.BeginInvoke(new Action(() => 
                         { 
-                            // The lambda reads bufferRX while the UI thread runs it; Invoke blocks
-                            // this thread until it finishes, so the next frame cannot overwrite
-                            // the buffer first.
-                            switch (bufferRX[5])
+                            // The lambda reads frame, so the next frame cannot change it before
+                            // the UI thread runs it.
+                            switch (frame[5])
                             {
                                 case 0:
                                     radioButtonLSB.IsChecked = true;
@@ -352,9 +360,9 @@ namespace IC_R75
 
                 case 0x11:
                     {
-                        this.Dispatcher.Invoke(new Action(() => 
+                        this.Dispatcher.BeginInvoke(new Action(() => 
                         { 
-                            switch (bufferRX[5])
+                            switch (frame[5])
                             {
                                 case 0x00:
                                     checkBoxATT.IsChecked = false;
@@ -369,9 +377,9 @@ namespace IC_R75
 
                 case 0x12:
                     {
-                        this.Dispatcher.Invoke(new Action(() => 
+                        this.Dispatcher.BeginInvoke(new Action(() => 
                         { 
-                            switch (bufferRX[5])
+                            switch (frame[5])
                             {
                                 case 0x00:
                                     radioButtonAntenna1.IsChecked = true;
@@ -387,33 +395,33 @@ namespace IC_R75
                 case 0x14:
                     {
                         
-                        this.Dispatcher.Invoke(new Action(() => 
+                        this.Dispatcher.BeginInvoke(new Action(() => 
                         {
-                            switch (bufferRX[5])
+                            switch (frame[5])
                             {
                                 case 0x01:
-                                    // count 7 means the terminator is at index 7, so there is one
-                                    // data byte. count 8 means two bytes, which are joined in the
+                                    // frameEnd 7 means the terminator is at index 7, so there is one
+                                    // data byte. frameEnd 8 means two bytes, which are joined in the
                                     // same hundreds-and-units split that sliderPreviewMouseUp
                                     // sends. Example: 02 55 gives 2*100+55 = 255.
-                                    if (count == 7) sliderAF.Value = bufferRX[6];
-                                    if (count == 8) sliderAF.Value = (bufferRX[6] * 100)+bufferRX[7]; 
+                                    if (frameEnd == 7) sliderAF.Value = frame[6];
+                                    if (frameEnd == 8) sliderAF.Value = (frame[6] * 100)+frame[7]; 
                                     break;
                                 case 0x02:
-                                    if (count == 7) sliderRF.Value = bufferRX[6];
-                                    if (count == 8) sliderRF.Value = (bufferRX[6] * 100) + bufferRX[7]; 
+                                    if (frameEnd == 7) sliderRF.Value = frame[6];
+                                    if (frameEnd == 8) sliderRF.Value = (frame[6] * 100) + frame[7]; 
                                     break;
                                 case 0x03:
-                                    if (count == 7) sliderSQL.Value = bufferRX[6];
-                                    if (count == 8) sliderSQL.Value = (bufferRX[6] * 100) + bufferRX[7]; 
+                                    if (frameEnd == 7) sliderSQL.Value = frame[6];
+                                    if (frameEnd == 8) sliderSQL.Value = (frame[6] * 100) + frame[7]; 
                                     break;
                                 case 0x07:
-                                    if (count == 7) slider455kHz.Value = bufferRX[6];
-                                    if (count == 8) slider455kHz.Value = (bufferRX[6] * 100) + bufferRX[7]; 
+                                    if (frameEnd == 7) slider455kHz.Value = frame[6];
+                                    if (frameEnd == 8) slider455kHz.Value = (frame[6] * 100) + frame[7]; 
                                     break;
                                 case 0x08:
-                                    if (count == 7) slider9mHz.Value = bufferRX[6];
-                                    if (count == 8) slider9mHz.Value = (bufferRX[6] * 100) + bufferRX[7]; 
+                                    if (frameEnd == 7) slider9mHz.Value = frame[6];
+                                    if (frameEnd == 8) slider9mHz.Value = (frame[6] * 100) + frame[7]; 
                                     break;
                             } 
                         } ));
@@ -427,9 +435,9 @@ namespace IC_R75
                         switch (bufferRX[5])
                         {
                             case 0x12:
-                                this.Dispatcher.Invoke(new Action(() => 
+                                this.Dispatcher.BeginInvoke(new Action(() => 
                                 {
-                                    switch (bufferRX[6])
+                                    switch (frame[6])
                                     {
                                         case 0:
                                             radioButtonAGC_off.IsChecked = true;
@@ -449,9 +457,9 @@ namespace IC_R75
                                 } )); 
                                 break;
                             case 0x22:
-                                this.Dispatcher.Invoke(new Action(() => 
+                                this.Dispatcher.BeginInvoke(new Action(() => 
                                 {
-                                    switch (bufferRX[6])
+                                    switch (frame[6])
                                     {
                                         case 0:
                                             checkBoxNB.IsChecked = false;
