@@ -29,7 +29,7 @@ namespace IC_R75
                     current = VisualTreeHelper.GetParent(current) as FrameworkElement;
                     if (current is T)
                     {
-                        return (T)(object)current; 
+                        return (T)current; 
                     }
                 }
                 while (current != null);
@@ -69,7 +69,7 @@ namespace IC_R75
             }
         }
 
-        static int buffer_size = 256; //256
+        static int buffer_size = 256;
         /// <summary>
         /// Holds the options dialog; a new one is created each time Options is clicked.
         /// </summary>
@@ -180,7 +180,7 @@ namespace IC_R75
         {
             // Opening the port may fail and leave connectedState false; then none of the reads
             // below are sent.
-            Connected = connectedState ? false : true;
+            Connected = !connectedState;
             if (connectedState)
             {
                 // Each read request is spaced by a pause so replies arrive one at a time;
@@ -491,16 +491,12 @@ namespace IC_R75
 
         public static byte Hex2Dec(string input)
         {
-            byte result = 0;
-            result = Byte.Parse(input, System.Globalization.NumberStyles.HexNumber);
-            return result;
+            return Byte.Parse(input, NumberStyles.HexNumber);
         }
 
         public static string Dec2Hex(byte input)
         {
-            string result = string.Empty;
-            result = input.ToString("X");
-            return CheckHex(result);
+            return CheckHex(input.ToString("X"));
         }
 
         public static string DecArr2HexStr(byte[] input)
@@ -967,8 +963,6 @@ namespace IC_R75
             string input = (string)((FrameworkElement)sender).Tag;
             byte lb1 = 0;
             byte lb2 = 0;
-            byte rb1 = 0;
-            byte rb2 = 0;
 
             switch (input)
             {
@@ -990,20 +984,17 @@ namespace IC_R75
             // The receive side puts them back together as hi*100+lo.
             if (lb2 > 99)
             {
-                rb1 = (byte)(lb2 / 100);
-                rb2 = (byte)(lb2 % 100);
                 Command = new byte[] { 0xFE, 0xFE, 0x5A, 0xE0, 0x14, 0x00, 0x00, 0x00, 0xFD };
                 Command[5] = lb1;
-                Command[6] = rb1;
-                Command[7] = rb2;
+                Command[6] = (byte)(lb2 / 100);
+                Command[7] = (byte)(lb2 % 100);
 
             }
             else
             {
-                rb1 = lb2;
                 Command = new byte[] { 0xFE, 0xFE, 0x5A, 0xE0, 0x14, 0x00, 0x00, 0xFD };
                 Command[5] = lb1;
-                Command[6] = rb1;
+                Command[6] = lb2;
             }
             SendCommand(Command, Command.Length); 
         }
