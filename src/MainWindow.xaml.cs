@@ -87,7 +87,7 @@ namespace IC_R75
         private SerialPort objComPort;
         private byte[] bufferRX = new byte[buffer_size];
         private int count = 0;
-        private bool mouse = false;
+        private bool mouseDown = false;
         private int oldTic = 0;
 
         public MainWindow()
@@ -511,7 +511,7 @@ namespace IC_R75
 
         private void canvasRotary_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if (!mouse) return;
+            if (!mouseDown) return;
             Point position = e.GetPosition(canvasRotary);
             RotateTransform rt = imageKnob.RenderTransform as RotateTransform;
             double a = MyHelper.GetAngleR(position, 40);
@@ -519,14 +519,14 @@ namespace IC_R75
             // 36-degree sectors, and one frequency step is taken each time the pointer crosses
             // into a new sector.
             rt.Angle = (int)(360 * a / (2 * Math.PI));
-            int quad = (int)(rt.Angle / 36);
-            if (oldTic == quad) return;
+            int sector = (int)(rt.Angle / 36);
+            if (oldTic == sector) return;
             // Crossing from sector 9 to 0 would otherwise read as a turn backwards; moving oldTic
             // past the end keeps the direction right at the wrap. Example: 9 to 0 becomes -1 to 0,
             // which is a step up.
-            if ((oldTic == 9) && (quad == 0)) oldTic = -1;
-            if ((oldTic == 0) && (quad == 9)) oldTic = 10;
-            if (oldTic < quad)
+            if ((oldTic == 9) && (sector == 0)) oldTic = -1;
+            if ((oldTic == 0) && (sector == 9)) oldTic = 10;
+            if (oldTic < sector)
             {
                 // The frequency wraps between the limits: above 60,000,000 it restarts at 30,000,
                 // and below 30,000 it restarts at 60,000,000. The step comes before the check, so
@@ -535,13 +535,13 @@ namespace IC_R75
                 if (Frequency > 60000000) Frequency = 30000; 
             }
 
-            if (oldTic > quad)
+            if (oldTic > sector)
             {
                 Frequency = Frequency - StepFrequency; 
                 if (Frequency < 30000) Frequency = 60000000; 
             }
 
-            oldTic = quad;
+            oldTic = sector;
             SetFrequency();
         }
 
@@ -558,17 +558,17 @@ namespace IC_R75
             this.Dispatcher.Invoke(new Action(() => textBoxFrequency.Text = input));
             if (connectedState == false) return;
 
-            string s1 = String.Format("{0:00000000}", Frequency);
+            string digits = String.Format("{0:00000000}", Frequency);
             Regex r = new Regex("");
             // Splitting on an empty pattern with a count of 8 gives an empty entry at index 0, one
             // digit each at indices 1..6, and the last two digits together at index 7.
-            string[] s2 = r.Split(s1, s1.Length, s1.IndexOf(""));
+            string[] parts = r.Split(digits, digits.Length, digits.IndexOf(""));
             // Each pair of decimal digits is parsed as hex to give the BCD byte. The least
             // significant pair goes first, into byte 5. Example: "07125000" gives 00 50 12 07.
-            byte RG1 = byte.Parse(s2[7], NumberStyles.HexNumber);
-            byte LG1 = byte.Parse((s2[5] + s2[6]), NumberStyles.HexNumber);
-            byte RG2 = byte.Parse((s2[3] + s2[4]), NumberStyles.HexNumber);
-            byte LG2 = byte.Parse((s2[1] + s2[2]), NumberStyles.HexNumber); 
+            byte RG1 = byte.Parse(parts[7], NumberStyles.HexNumber);
+            byte LG1 = byte.Parse((parts[5] + parts[6]), NumberStyles.HexNumber);
+            byte RG2 = byte.Parse((parts[3] + parts[4]), NumberStyles.HexNumber);
+            byte LG2 = byte.Parse((parts[1] + parts[2]), NumberStyles.HexNumber); 
             // Frame layout: FE FE preamble, 5A and E0 address bytes, command 0 (set frequency),
             // four BCD bytes, then the FD terminator.
             byte[] Frequencies = { 0xFE, 0xFE, 0x5A, 0xE0, 0x00, 0x00, 0x00, 0x00, 0x00, 0xFD };
@@ -581,7 +581,7 @@ namespace IC_R75
         
         private void canvasRotary_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            mouse = true;
+            mouseDown = true;
             RadialGradientBrush myRadialGradientBrush = new RadialGradientBrush();
             myRadialGradientBrush.GradientStops.Add(
                 new GradientStop(Colors.Red, 0.0));
@@ -595,7 +595,7 @@ namespace IC_R75
 
         private void canvasRotary_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            mouse = false;
+            mouseDown = false;
             RadialGradientBrush myRadialGradientBrush = new RadialGradientBrush();
             myRadialGradientBrush.GradientStops.Add(
                 new GradientStop(Colors.Orange, 0.0));
@@ -961,20 +961,20 @@ namespace IC_R75
             // Each slider's Tag holds its level sub-command number: AF=1, RF=2, SQL=3, 455 kHz
             // PBT=7, 9 MHz PBT=8.
             string input = (string)((FrameworkElement)sender).Tag;
-            byte lb1 = 0;
-            byte lb2 = 0;
+            byte subCommand = 0;
+            byte level = 0;
 
             switch (input)
             {
-                case "1": lb1 = 1; lb2 = (byte)sliderAF.Value;
+                case "1": subCommand = 1; level = (byte)sliderAF.Value;
                     break;
-                case "2": lb1 = 2; lb2 = (byte)sliderRF.Value;
+                case "2": subCommand = 2; level = (byte)sliderRF.Value;
                     break;
-                case "3": lb1 = 3; lb2 = (byte)sliderSQL.Value;
+                case "3": subCommand = 3; level = (byte)sliderSQL.Value;
                     break;
-                case "7": lb1 = 7; lb2 = (byte)slider455kHz.Value;
+                case "7": subCommand = 7; level = (byte)slider455kHz.Value;
                     break;
-                case "8": lb1 = 8; lb2 = (byte)slider9mHz.Value;
+                case "8": subCommand = 8; level = (byte)slider9mHz.Value;
                     break;
             }
 
@@ -982,19 +982,19 @@ namespace IC_R75
             // Values of 100 or more are split into a hundreds byte and a units byte, and the frame
             // gets one extra byte. Example: 200 gives 02 00, and 99 is sent as a single byte 99.
             // The receive side puts them back together as hi*100+lo.
-            if (lb2 > 99)
+            if (level > 99)
             {
                 Command = new byte[] { 0xFE, 0xFE, 0x5A, 0xE0, 0x14, 0x00, 0x00, 0x00, 0xFD };
-                Command[5] = lb1;
-                Command[6] = (byte)(lb2 / 100);
-                Command[7] = (byte)(lb2 % 100);
+                Command[5] = subCommand;
+                Command[6] = (byte)(level / 100);
+                Command[7] = (byte)(level % 100);
 
             }
             else
             {
                 Command = new byte[] { 0xFE, 0xFE, 0x5A, 0xE0, 0x14, 0x00, 0x00, 0xFD };
-                Command[5] = lb1;
-                Command[6] = lb2;
+                Command[5] = subCommand;
+                Command[6] = level;
             }
             SendCommand(Command, Command.Length); 
         }
@@ -1017,12 +1017,12 @@ namespace IC_R75
             Keypad keypad1 = new Keypad(txt, this);
             keypad1.Left = this.Left + 157;
             keypad1.Top = this.Top + 120; 
-            bool? ddd;
-            ddd = keypad1.ShowDialog();
+            bool? dialogResult;
+            dialogResult = keypad1.ShowDialog();
             // The typed value, less its dots, becomes Frequency when it is a whole number of Hz
             // within the limits; anything else leaves the display and Frequency as they were.
             int typed;
-            if (ddd == true && Int32.TryParse(keypad1.Result.Replace(".", ""), NumberStyles.None, CultureInfo.InvariantCulture, out typed)
+            if (dialogResult == true && Int32.TryParse(keypad1.Result.Replace(".", ""), NumberStyles.None, CultureInfo.InvariantCulture, out typed)
                 && typed >= 30000 && typed <= 60000000)
             {
                 Frequency = typed;
